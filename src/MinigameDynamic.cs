@@ -129,6 +129,7 @@ public class MinigameDynamic : MonoBehaviour
 			if (Input.GetKeyDown(KeyCode.X))
 			{
 				anim[1] = true;
+				source.PlayOneShot(Right);
 			}
 
 			for (int i = 0; i < 2; i++)

@@ -249,19 +249,17 @@ void Start ()
                                     script.ignore = true;
                                     inventory = string.Empty;
                                     script.objects[0].transform.GetComponent<MeshRenderer>().enabled = true;
-                                    // The trigger, sound and light changes sit inside the loop, so
-                                    // they run once per extra object.
                                     for (int i = 1; i < script.objects.Length; i++)
                                     {
                                         if (script.objects[i] != null)
                                         {
                                             script.objects[i].GetComponent<interactableScript>().isVisible = false;
                                         }
-                                        triggers[0].SetActive(true);
-                                        source.PlayOneShot(sounds[9]);
-                                        turnOffLights();
-                                        lights[2].transform.FindChild("Light").GetComponent<Light>().enabled = true;
                                     }
+                                    triggers[0].SetActive(true);
+                                    source.PlayOneShot(sounds[9]);
+                                    turnOffLights();
+                                    lights[2].transform.FindChild("Light").GetComponent<Light>().enabled = true;
                                 }
                                 else
                                 {
