@@ -87,15 +87,15 @@ namespace UnityEngine
 		static void Remove(Object obj)
 		{
 			obj.destroyed = true;
-			GameObject gameObject = obj as GameObject;
-			if (gameObject == null)
+			if (obj is Component component)
 			{
-				((Component)obj).gameObject.components.Remove((Component)obj);
+				component.gameObject.components.Remove(component);
 				return;
 			}
-			foreach (Component component in gameObject.components)
+			GameObject gameObject = (GameObject)obj;
+			foreach (Component part in gameObject.components)
 			{
-				component.destroyed = true;
+				part.destroyed = true;
 			}
 			foreach (Transform child in gameObject.transform.children.ToList())
 			{

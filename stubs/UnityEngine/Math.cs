@@ -129,8 +129,7 @@ namespace UnityEngine
 
 		static float Degrees(double radians)
 		{
-			float degrees = (float)radians * Mathf.Rad2Deg;
-			return degrees < 0 ? degrees + 360 : degrees;
+			return ((float)radians * Mathf.Rad2Deg + 360) % 360;
 		}
 	}
 
