@@ -40,10 +40,11 @@ namespace UnityEngine
 					Send(behaviour, "Start", null);
 				}
 			}
+			List<BoxCollider> boxes = objects.SelectMany(o => o.components.OfType<BoxCollider>()).ToList();
 			foreach (Rigidbody body in Active<Rigidbody>())
 			{
 				body.transform.position += body.velocity * Time.deltaTime;
-				foreach (BoxCollider box in objects.SelectMany(o => o.components.OfType<BoxCollider>()).ToList())
+				foreach (BoxCollider box in boxes)
 				{
 					if (!box.isTrigger || !box.gameObject.activeInHierarchy || !box.Contains(body.transform.position))
 					{
