@@ -219,7 +219,13 @@ public class Factory
 		command();
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[frame {0}] player at {1} heading {2:F0}, canMove {3}, freezePosition {4}, holding '{5}', lights on: {6}, milking score {7:F1}",
 			Time.frameCount, player.transform.position, player.transform.eulerAngles.y, player.canMove, player.freezePosition, player.inventory,
-			string.Join(" ", Enumerable.Range(0, player.lights.Length).Where(i => player.lights[i].transform.FindChild("Light").GetComponent<Light>().enabled)), minigame.currentScore));
+			LightsOn(), minigame.currentScore));
+	}
+
+	// The indices of the player's lights that are on, spaced.
+	public string LightsOn()
+	{
+		return string.Join(" ", Enumerable.Range(0, player.lights.Length).Where(i => player.lights[i].transform.FindChild("Light").GetComponent<Light>().enabled));
 	}
 
 	Action Read(string[] words, string rest)

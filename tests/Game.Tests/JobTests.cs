@@ -39,11 +39,6 @@ public class JobTests
 		return output.ToString().Split('\n').Count(line => line.TrimEnd() == "sound: " + clip);
 	}
 
-	string Lit()
-	{
-		return string.Join(" ", Enumerable.Range(0, 7).Where(i => game.player.lights[i].transform.FindChild("Light").GetComponent<Light>().enabled));
-	}
-
 	GameObject Get(string name)
 	{
 		return game.objects[name];
@@ -111,7 +106,7 @@ public class JobTests
 	{
 		Play("wait 70");
 		Use("Light Start");
-		Assert.Equal("0", Lit());
+		Assert.Equal("0", game.LightsOn());
 		Assert.False(RenderSettings.fog);
 		Assert.True(Get("Door") == null);
 		Assert.Equal(2, game.player.progress);
@@ -123,7 +118,7 @@ public class JobTests
 		Get("Entrance").SetActive(false);
 		Play("wait 1");
 		Use("Light Start");
-		Assert.Equal("", Lit());
+		Assert.Equal("", game.LightsOn());
 		Assert.True(RenderSettings.fog);
 		Assert.True(Get("Door") != null);
 	}
@@ -141,7 +136,7 @@ public class JobTests
 		Assert.False(Script("WaterTankGear (2)").isVisible);
 		Assert.True(Get("Milking").activeSelf);
 		Assert.Equal(1, Heard("sound 9"));
-		Assert.Equal("2", Lit());
+		Assert.Equal("2", game.LightsOn());
 	}
 
 	[Fact]
@@ -171,7 +166,7 @@ public class JobTests
 		Assert.False(game.player.freezePosition);
 		Assert.True(game.player.canMove);
 		Play("wait 40");
-		Assert.Equal("1", Lit());
+		Assert.Equal("1", game.LightsOn());
 		Assert.True(Get("Leak").activeSelf);
 		Assert.Equal(1, Heard("leak burst"));
 		Play("wait 100");
@@ -200,7 +195,7 @@ public class JobTests
 		Play(Milked);
 		Use("Leak");
 		Assert.True(Get("Leak") == null);
-		Assert.Equal("3", Lit());
+		Assert.Equal("3", game.LightsOn());
 	}
 
 	[Fact]
@@ -237,7 +232,7 @@ public class JobTests
 		Use("Tea Lever");
 		Play("wait 70");
 		Use("Special Tea Bag");
-		Assert.Equal("1 2", Lit());
+		Assert.Equal("1 2", game.LightsOn());
 		Assert.True(Get("Alarm").activeSelf);
 		Assert.True(game.minigame.isHard);
 		Play("wait 70");
@@ -245,11 +240,11 @@ public class JobTests
 		Assert.True(Get("Alarm") == null);
 		Play("wait 70");
 		Use("Boiler");
-		Assert.Equal("2", Lit());
+		Assert.Equal("2", game.LightsOn());
 		Play("wait 200");
 		Use("Udder");
 		Play("key Z 100");
-		Assert.Equal("4", Lit());
+		Assert.Equal("4", game.LightsOn());
 		Assert.True(Get("Sugar").activeSelf);
 		Assert.True(game.player.MuchBetterAudio);
 	}
@@ -263,9 +258,9 @@ public class JobTests
 		Assert.Equal(1.6f, game.minigame.currentScore, 3);
 		Assert.True(Get("Udder Rap").activeSelf);
 		Play("key Z 100");
-		Assert.Equal("1", Lit());
+		Assert.Equal("1", game.LightsOn());
 		Use("Boiler");
-		Assert.Equal("4", Lit());
+		Assert.Equal("4", game.LightsOn());
 		Assert.True(Get("Sugar").activeSelf);
 	}
 
@@ -274,7 +269,7 @@ public class JobTests
 	{
 		Play(IntoRoom);
 		Play(Sweetened);
-		Assert.Equal("3", Lit());
+		Assert.Equal("3", game.LightsOn());
 		Assert.False(Bag("Tea Bag A").ignore);
 		Assert.True(Bag("Special Tea Bag").ignore);
 	}
@@ -305,10 +300,10 @@ public class JobTests
 		Assert.True(Bag("Tea Bag B").transform.FindChild("Label").GetComponent<MeshRenderer>().enabled);
 		Use("Tea Bag A");
 		Assert.True(Get("Tea Bag A") == null);
-		Assert.Equal("3", Lit());
+		Assert.Equal("3", game.LightsOn());
 		Play("wait 70");
 		Use("Tea Bag B");
-		Assert.Equal("1", Lit());
+		Assert.Equal("1", game.LightsOn());
 		Play("wait 130");
 		Assert.Equal(1, Heard("sound 18"));
 	}
@@ -318,12 +313,12 @@ public class JobTests
 	{
 		Play(IntoRoom);
 		Use("Water Tank Dial");
-		Assert.Equal("5", Lit());
+		Assert.Equal("5", game.LightsOn());
 		Play("wait 70");
 		Use("Tea Cup");
 		Use("Tap 1");
 		Use("Tap 2");
-		Assert.Equal("6", Lit());
+		Assert.Equal("6", game.LightsOn());
 		Assert.True(Get("Narrator").activeSelf && Get("Tray And Tea").activeSelf && Get("End Game").activeSelf);
 		Vector3 tray = Get("Tray And Tea").transform.position;
 		Play("wait 2");
