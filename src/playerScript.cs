@@ -161,6 +161,10 @@ void Start ()
 				cam.transform.localEulerAngles = new Vector3(currentCameraRotationX, 0, 0);
 			}
 		}
+		else if (!source.isPlaying)
+		{
+			canMove = true;
+		}
         // Clicking while frozen only releases the freeze, which also pauses the milking minigame.
         if (Input.GetMouseButtonDown(0) && canMove)
         {
@@ -368,9 +372,12 @@ void Start ()
                             }
                         case "hopper":
                             {
-                                sugarcane = false;
-                                script.ignore = true;
-                                source.PlayOneShot(sounds[11]);
+                                if (sugarcane)
+                                {
+                                    sugarcane = false;
+                                    script.ignore = true;
+                                    source.PlayOneShot(sounds[11]);
+                                }
                                 break;
                             }
                         // Buttons 1 and 3 must both be pressed, in either order, to unlock the

@@ -235,7 +235,9 @@ public class JobTests
 		Assert.Equal("1 2", game.LightsOn());
 		Assert.True(Get("Alarm").activeSelf);
 		Assert.True(game.minigame.isHard);
-		Play("wait 70");
+		Use("Udder");
+		Play("wait 100", "click");
+		Assert.False(game.player.freezePosition);
 		Assert.Equal(1, Heard("alarm"));
 		Assert.True(Get("Alarm") == null);
 		Play("wait 70");
