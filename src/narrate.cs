@@ -11,11 +11,11 @@ public class narrate : MonoBehaviour
 	public AudioClip clip;
 	bool candeletetrigger = false;
     public GameObject nextTrigger;
-    playerScript plyr;
+    playerScript player;
 
 	void Start() 
 	{
-        plyr = GameObject.FindObjectOfType<playerScript>();
+        player = GameObject.FindObjectOfType<playerScript>();
 	}
 	
 	// Update is called once per frame
@@ -30,7 +30,7 @@ public class narrate : MonoBehaviour
 		if (!narratoraudiosource.isPlaying)
 		{
 			Debug.Log("audiosource not playing");
-			plyr.canMove = true;
+			player.canMove = true;
 			// Only after SetNarration has run; otherwise a trigger that was never played would
 			// vanish on its first idle frame.
 			if (candeletetrigger)
@@ -46,7 +46,7 @@ public class narrate : MonoBehaviour
 		else
 		{
 			Debug.Log("audiosource playing");
-			plyr.canMove = false;
+			player.canMove = false;
 		}	
 	}
 
@@ -60,17 +60,17 @@ public class narrate : MonoBehaviour
 				case "Entrance":
 					{
 						SetNarration();
-                        plyr.progress = 1;
+                        player.progress = 1;
 						break;
 					}
 				case "Enter Room":
 					{
                         // Room narration plays only after the lights are started, which sets
                         // progress to 2 in playerScript.
-                        if (plyr.progress == 2)
+                        if (player.progress == 2)
                         {
                             SetNarration();
-                            plyr.progress = 3;
+                            player.progress = 3;
                         }
 						break;
 					}
@@ -90,8 +90,8 @@ public class narrate : MonoBehaviour
                     script.objects[i].GetComponent<interactableScript>().isVisible = true;
                 }
                 // 30 idle frames pass before the queued clip plays from playerScript.
-                plyr.dialogueTimer = 30;
-                plyr.dialogueAudio = plyr.sounds[21];
+                player.dialogueTimer = 30;
+                player.dialogueAudio = player.sounds[21];
             }
 		}
 	}
