@@ -108,17 +108,17 @@ void Start ()
 
 		if (!freezePosition)
 		{
-			float roll;
+			float hor;
 			float vert;
 
 			if (canMove)
 			{
-				roll = Input.GetAxisRaw("Horizontal");
+				hor = Input.GetAxisRaw("Horizontal");
 				vert = Input.GetAxisRaw("Vertical");
 			}
 			else
 			{
-				roll = 0;
+				hor = 0;
 				vert = 0;
 				// Movement unlocks once the player's own source is silent, which ends the canMove
 				// = false lock set by the interactions below.
@@ -130,7 +130,7 @@ void Start ()
 			}
 
 			// Calculates movement
-			Vector3 movHor = transform.right * roll;
+			Vector3 movHor = transform.right * hor;
 			Vector3 movVert = transform.forward * vert;
 
 			// Normalized so diagonal movement is no faster; velocity is set directly, so any
