@@ -37,11 +37,11 @@ public class CameraOrbit : MonoBehaviour
 		{
 			// Degrees per second is 20 times speedMod; with the default 10 that is 200 degrees a
 			// second.
-			transform.RotateAround(point, new Vector3(0.0f, 1.0f, 0.0f), 20 * Time.deltaTime * speedMod);
+			transform.RotateAround(point, Vector3.up, 20 * Time.deltaTime * speedMod);
 		}
 		else
 		{
-			transform.RotateAround(point, new Vector3(0.0f, 1.0f, 0.0f), 20 * Time.deltaTime * -speedMod);
+			transform.RotateAround(point, Vector3.up, 20 * Time.deltaTime * -speedMod);
 		}
 	}
 }

@@ -22,6 +22,11 @@ namespace UnityEngine
 			get { return new Vector3(0, 0, 0); }
 		}
 
+		public static Vector3 up
+		{
+			get { return new Vector3(0, 1, 0); }
+		}
+
 		public float magnitude
 		{
 			get { return ((System.Numerics.Vector3)this).Length(); }
@@ -122,7 +127,7 @@ namespace UnityEngine
 			{
 				Vector3 forward = this * new Vector3(0, 0, 1);
 				Vector3 right = this * new Vector3(1, 0, 0);
-				Vector3 up = this * new Vector3(0, 1, 0);
+				Vector3 up = this * Vector3.up;
 				return new Vector3(Degrees(Math.Asin(Mathf.Clamp(-forward.y, -1, 1))), Degrees(Math.Atan2(forward.x, forward.z)), Degrees(Math.Atan2(right.y, up.y)));
 			}
 		}
