@@ -120,13 +120,6 @@ void Start ()
 			{
 				hor = 0;
 				vert = 0;
-				// Movement unlocks once the player's own source is silent, which ends the canMove
-				// = false lock set by the interactions below.
-				if (!source.isPlaying)
-				{
-					canMove = true;
-				}
-
 			}
 
 			// Calculates movement
@@ -161,7 +154,9 @@ void Start ()
 				cam.transform.localEulerAngles = new Vector3(currentCameraRotationX, 0, 0);
 			}
 		}
-		else if (!source.isPlaying)
+		// Movement unlocks once the player's own source is silent, frozen or not, which ends the
+		// canMove = false lock set by the interactions below.
+		if (!source.isPlaying)
 		{
 			canMove = true;
 		}
